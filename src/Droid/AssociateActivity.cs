@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 
 using Android.App;
 using Android.Content;
@@ -67,10 +68,12 @@ namespace SwatMobile.Droid
             lblVersion.Text = 
                 this.GetType().Assembly.GetName().Version.ToString(3);
 
+            // SERVICE_URL, when set, puts another server first in the list.
             lstServeur.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerDropDownItem, new string[]{
+            System.Environment.GetEnvironmentVariable("SERVICE_URL"),
             "https://server.example",
             "https://staging.server.example"
-            });
+            }.Where(url => !string.IsNullOrEmpty(url)).ToArray());
 
             // The button is enabled only while both fields have non-blank text, so an empty login
             // can never be submitted.

@@ -8,13 +8,8 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Views.InputMethods;
 using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.Locations;
 using Android.Provider;
-using Java.Net;
-using Java.IO;
 using System.Text.RegularExpressions;
 
 namespace SwatMobile.Droid

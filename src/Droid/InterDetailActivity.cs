@@ -139,7 +139,7 @@ namespace SwatMobile.Droid
                 // runs after the call is removed locally.
                 await DatasRepo.InterDelete(TheInter);
                 Toast.MakeText(this, "L'intervention a été supprimée", ToastLength.Short).Show();
-                SyncSession.Sync(forceDetailled: true);
+                SyncSession.Sync(true);
                 Finish();
             });
             dialogBuilder.SetNegativeButton("Annuler", (senderAlert, args) =>
@@ -237,7 +237,7 @@ namespace SwatMobile.Droid
             TheInter.ArrivalTimeMinutes = iArriveeM.Text.Trim();
             TheInter.Tasks = filteredtasks.ToArray();
 
-            await DatasRepo.InterSave(TheInter, allowSwatMobileServerSolve: true);
+            await DatasRepo.InterSave(TheInter, true);
         }
 
         public override void Finish()
