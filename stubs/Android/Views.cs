@@ -52,12 +52,11 @@ public class View : Java.Lang.Object
     public void SetBackgroundColor(Color color) => BackgroundColor = color;
     public bool RequestFocus() => true;
 
-    /// <summary>Null when the id is not in this tree; a view of another type fails loudly.</summary>
+    /// <summary>An id missing from the layout, or a view of another type, fails loudly.</summary>
     public T FindViewById<T>(int id) where T : View
     {
-        var v = Find(id);
-        if (v == null || v is T) return (T)v;
-        throw new InvalidCastException($"View '{AppRes.Name("Id", id) ?? id.ToString()}' is a {v.GetType().Name}, not a {typeof(T).Name}");
+        var v = Find(id) ?? throw new InvalidOperationException($"No view '{AppRes.Name("Id", id) ?? id.ToString()}' in this layout");
+        return v as T ?? throw new InvalidCastException($"View '{AppRes.Name("Id", id) ?? id.ToString()}' is a {v.GetType().Name}, not a {typeof(T).Name}");
     }
 
     internal virtual View Find(int id) => Id == id ? this : null;
