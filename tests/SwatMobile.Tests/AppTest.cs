@@ -88,6 +88,7 @@ public abstract class AppTest : IDisposable
         Environment.SetEnvironmentVariable("SERVICE_URL", null);
         server?.StopAsync().GetAwaiter().GetResult();
         server?.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        try { Directory.Delete(root, true); } catch (IOException) { }
     }
 }
 

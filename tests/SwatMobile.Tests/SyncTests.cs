@@ -38,12 +38,20 @@ public class SyncTests : AppTest
         Assert.Equal((3, 4, 6, 5), (await DatasRepo.InterCount(), await DatasRepo.CustomerCount(), await DatasRepo.ContactCount(), DatasRepo.MaterielGetAll().Length));
     }
 
-    [Fact]
-    public async Task EditsAndDeletionsReachAnotherDeviceOfTheSameUser()
+    /// <summary>
+    /// Two tablets of the same technician, both paired; the second one is in use.
+    /// </summary>
+    async Task PairTwoTablets()
     {
         await Pair();
         UseDevice("tablette2");
         await Pair();
+    }
+
+    [Fact]
+    public async Task EditsAndDeletionsReachAnotherDeviceOfTheSameUser()
+    {
+        await PairTwoTablets();
         var edited = await Visit(Users.Today);
         edited.Subject = "Panne imprimante (toner)";
         await DatasRepo.InterSave(edited);
@@ -60,9 +68,7 @@ public class SyncTests : AppTest
     [Fact]
     public async Task OnlyANewerServerCopyChangesSubjectTimeAndEmail()
     {
-        await Pair();
-        UseDevice("tablette2");
-        await Pair();
+        await PairTwoTablets();
         var older = await Visit(Users.Today);
         older.Subject = "Sujet de la tablette 2";
         older.ContactEmail = "tablette2@example.org";
@@ -97,9 +103,7 @@ public class SyncTests : AppTest
     [Fact]
     public async Task ALocallySignedVisitIsNeverOverwritten()
     {
-        await Pair();
-        UseDevice("tablette2");
-        await Pair();
+        await PairTwoTablets();
         UseDevice("tablette1");
         var signed = await Visit(Users.Today);
         signed.SignatureEncoded = signed._SignatureEncoded = "c2lnbmF0dXJl";
