@@ -115,7 +115,7 @@ public class Dialog
     internal void Press(int index)
     {
         var b = Btns[index];
-        b.Handler?.Invoke(this, new DialogClickEventArgs(b.Which));
+        b.Handler?.Invoke(this, new DialogClickEventArgs());
         Dismiss();
     }
 }

@@ -21,11 +21,7 @@ public enum ActivityFlags { ClearTask = 0x8000, NewTask = 0x10000000 }
 
 public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
-public class DialogClickEventArgs : EventArgs
-{
-    internal DialogClickEventArgs(int which) { Which = which; }
-    public int Which { get; }
-}
+public class DialogClickEventArgs : EventArgs { internal DialogClickEventArgs() { } }
 
 public class Intent
 {

@@ -44,12 +44,12 @@ public class View : Java.Lang.Object
     public ViewStates Visibility { get; set; }
     public object Tag { get; set; }
     public int Height => 0;
-    public Color? BackgroundColor { get; private set; }
     internal ViewGroup Parent;
 
     public event EventHandler Click;
     public virtual bool PerformClick() { Click?.Invoke(this, EventArgs.Empty); return Click != null; }
-    public void SetBackgroundColor(Color color) => BackgroundColor = color;
+    /// <summary>Nothing is drawn: colours change nothing the app reads back.</summary>
+    public void SetBackgroundColor(Color color) { }
     public bool RequestFocus() => true;
 
     /// <summary>An id missing from the layout, or a view of another type, fails loudly.</summary>

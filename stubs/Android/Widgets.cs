@@ -23,9 +23,8 @@ public class TextView : View
     /// <summary>Never null; every set raises AfterTextChanged, even to the same value.</summary>
     public string Text { get => text; set { text = value ?? ""; AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs()); } }
     public string Hint { get; set; }
-    public Color? TextColor { get; private set; }
     public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-    public void SetTextColor(Color color) => TextColor = color;
+    public void SetTextColor(Color color) { }
 }
 
 public class EditText : TextView { public EditText(Context context) : base(context) { } }
@@ -46,7 +45,7 @@ public abstract class CompoundButton : Button
     public bool Checked
     {
         get => isChecked;
-        set { if (isChecked == value) return; isChecked = value; CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value)); }
+        set { if (isChecked == value) return; isChecked = value; CheckedChange?.Invoke(this, new CheckedChangeEventArgs()); }
     }
     public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
@@ -55,8 +54,7 @@ public abstract class CompoundButton : Button
 
     public class CheckedChangeEventArgs : EventArgs
     {
-        internal CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-        public bool IsChecked { get; }
+        internal CheckedChangeEventArgs() { }
     }
 }
 
@@ -74,7 +72,6 @@ public class ArrayAdapter<T> : BaseAdapter
     readonly IList<T> items;
     public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) { items = objects; }
     public override int Count => items.Count;
-    public T GetItem(int position) => items[position];
     internal override object Item(int position) => items[position];
 }
 
