@@ -98,8 +98,6 @@ sealed class MainContext : SynchronizationContext
     internal MainContext(Looper looper) { this.looper = looper; }
 
     public override void Post(SendOrPostCallback d, object state) { if (looper.Context == this) looper.Post(() => d(state)); }
-    public override void Send(SendOrPostCallback d, object state) => DeviceHost.OnMain<object>(() => { d(state); return null; });
     public override void OperationStarted() { lock (looper.Gate) Pending++; }
     public override void OperationCompleted() { lock (looper.Gate) { Pending--; Monitor.PulseAll(looper.Gate); } }
-    public override SynchronizationContext CreateCopy() => this;
 }
