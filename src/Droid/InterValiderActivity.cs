@@ -103,12 +103,12 @@ namespace SwatMobile.Droid
             else
                 duration = new TimeSpan(0, TheInter.Duration, 0);
 
+            // Zero km is shown as an empty field rather than "0".
+            iKm.Text = TheInter.Km > 0 ? TheInter.Km.ToString() : "";
             // Only Hours is shown, so whole days are dropped: 26h05 elapsed shows as 2 and 05. The
             // minutes are always two digits.
             iDureeH.Text = duration.Hours.ToString();
             iDureeM.Text = duration.Minutes.ToString("00");
-            // Zero km is shown as an empty field rather than "0".
-            iKm.Text = TheInter.Km > 0 ? TheInter.Km.ToString() : "";
 
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the support v7 widgets Toolbar and RecyclerView (Android.Support.V7.Widget).
 using System.Collections.Generic;
 using Android.Content;
+using Android.OS;
 using Android.Views;
 
 namespace Android.Support.V7.Widget;
@@ -14,7 +15,8 @@ public class Toolbar : ViewGroup
 public class LinearLayoutManager : RecyclerView.LayoutManager { public LinearLayoutManager(Context context) { } }
 
 /// <summary>Every item gets a holder and a row (no viewport): SetAdapter and
-/// NotifyDataSetChanged create or drop holders to match ItemCount and bind every item.</summary>
+/// NotifyDataSetChanged post a layout pass to the main looper that creates or drops holders to
+/// match ItemCount and binds every item, as Android binds rows after the caller returns.</summary>
 public class RecyclerView : ViewGroup
 {
     Adapter adapter;
@@ -32,10 +34,13 @@ public class RecyclerView : ViewGroup
         Children.Clear();
         if (adapter == null) return;
         adapter.Recycler = this;
-        Bind();
+        PostBind(adapter);
     }
 
-    internal void Bind()
+    /// <summary>The pass binds only the adapter still set when it runs.</summary>
+    internal void PostBind(Adapter posted) => Looper.MainLooper.Post(() => { if (adapter == posted) Bind(); });
+
+    void Bind()
     {
         int count = adapter.ItemCount;
         if (Holders.Count > count) { Holders.RemoveRange(count, Holders.Count - count); Children.RemoveRange(count, Children.Count - count); }
@@ -60,7 +65,7 @@ public class RecyclerView : ViewGroup
         public abstract void OnBindViewHolder(ViewHolder holder, int position);
         public virtual long GetItemId(int position) => -1;
         public virtual void OnViewAttachedToWindow(Java.Lang.Object holder) { }
-        public void NotifyDataSetChanged() => Recycler?.Bind();
+        public void NotifyDataSetChanged() => Recycler?.PostBind(this);
     }
 
     public abstract class ViewHolder : Java.Lang.Object

@@ -87,6 +87,14 @@ public class VisitJobTests : AppTest
         Assert.Equal((105, 32, 20), (saved.Duration, saved.Km, saved.Materiel.Length));
         Assert.Equal((2, "Câble réseau RJ45 3 m"), (saved.Materiel[0].Qte, saved.Materiel[0].Label));
         Assert.Equal(0, saved.Materiel[1].Qte);
+
+        // Reopened, the screen shows what was typed and keeps it stored.
+        DeviceHost.Back();
+        DeviceHost.Tap("btValider");
+        Assert.Equal(("1", "45", "32"), (Text("iDureeH"), Text("iDureeM"), Text("iKm")));
+        Assert.Equal(("2", "Câble réseau RJ45 3 m"), (Text("MaterielItemQte#0"), Text("MaterielItemLabel#0")));
+        saved = await Visit(Users.Today);
+        Assert.Equal((105, 32), (saved.Duration, saved.Km));
     }
 
     static Bitmap Image(string base64) => base64.Base64StringToBitmap();
