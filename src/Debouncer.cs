@@ -20,20 +20,20 @@ public class Debouncer
     {
         // Kill off any existing timer.
         timer?.Dispose();
-        // Replacing the timer means that a callback already queued for a disposed timer finds the
-        // field pointing at a newer timer. It is not synchronized.
+        // A callback already running for a replaced timer finds the field pointing elsewhere and
+        // posts nothing.
         timer = null;
 
         // Create a new timer.
-        timer = new System.Threading.Timer((o) =>
+        System.Threading.Timer created = null;
+        created = timer = new System.Threading.Timer((o) =>
         {
-            if (timer == null)
+            if (Interlocked.CompareExchange(ref timer, null, created) != created)
             {
                 return;
             }
 
-            timer?.Dispose();
-            timer = null;
+            created.Dispose();
 
             new Handler(Looper.MainLooper).Post(action);
 

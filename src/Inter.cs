@@ -180,13 +180,13 @@ namespace SwatMobile
         /// <returns></returns>
         public bool TodoTasksIsTasks()
         {
-            // Both empty counts as equal. Tasks with an empty Desc are skipped, and any
-            // AdditionalDuration that is not zero makes the comparison fail.
+            // Both empty counts as equal. Tasks with an empty Desc and blank todo lines are
+            // skipped, and any AdditionalDuration that is not zero makes the comparison fail.
             if (Tasks.Length == 0 && string.IsNullOrEmpty(TodoTasks)) return true;
             if (Tasks.Length == 0 || string.IsNullOrEmpty(TodoTasks)) return false;
 
             string tasksStr = string.Join("~~", Tasks.Where(t=>!string.IsNullOrEmpty(t.Desc)).Select(t => t.Desc.ToLower().Trim() +"|"+t.AdditionalDuration.ToString()));
-            string todotasksStr = string.Join("~~", TodoTasks.Split('\n').Select(t => t.ToLower().Trim()+"|0"));
+            string todotasksStr = string.Join("~~", TodoTasks.Split('\n').Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.ToLower().Trim()+"|0"));
 
             return tasksStr == todotasksStr;
         }

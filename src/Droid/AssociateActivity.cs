@@ -101,11 +101,17 @@ namespace SwatMobile.Droid
 
             lblSerial.Text = "#" + Helpers.GetDeviceId();
 
-            // This is a static event, so it is unsubscribed once pairing succeeds; if a handler
-            // stays attached it keeps this activity reachable.
+            // This is a static event, so it is unsubscribed once pairing succeeds or the activity
+            // is destroyed; a handler left attached would keep this activity reachable.
             SyncSession.SyncProgress += SyncSession_SyncProgress; ;
 
             btAssocier.Click += BtAssocier_Click;
+        }
+
+        protected override void OnDestroy()
+        {
+            SyncSession.SyncProgress -= SyncSession_SyncProgress;
+            base.OnDestroy();
         }
 
         /// <summary>

@@ -34,10 +34,10 @@ namespace SwatMobile.Droid
                 @"$1"
                 ).Trim();
 
-            // fix digits mistake -> 4444 4 Rue des ananas
+            // fix digits mistake -> 4444 4 Rue des ananas (a five-digit postal code stays as it is)
             addr = System.Text.RegularExpressions.Regex.Replace(
                 addr,
-                @"([0-9]{4})[1-9]",
+                @"([0-9]{4}) [1-9]\b",
                 @"${1}0"
                 );
             return addr;

@@ -81,9 +81,10 @@ namespace SwatMobile.Droid
 
         private void PnlAddress_Click(object sender, EventArgs e)
         {
-            // Line breaks are removed and runs of whitespace become "+" to build a geo: query that
-            // a maps app can open; "1 rue X\r\nParis" becomes "geo:0,0?q=1+rue+X+Paris".
-            var addressUri = "geo:0,0?q=" + TheInter.Address.Replace("\r", "").Replace("\n", " ");
+            // Line breaks are removed, reserved characters encoded and runs of whitespace become "+"
+            // to build a geo: query that a maps app can open; "1 rue X\r\nParis" becomes
+            // "geo:0,0?q=1+rue+X+Paris".
+            var addressUri = "geo:0,0?q=" + Android.Net.Uri.Encode(TheInter.Address.Replace("\r", "").Replace("\n", " "), " ");
             addressUri = Regex.Replace(addressUri, @"\s+", "+");
             var gmmIntentUri = Android.Net.Uri.Parse(addressUri);
             var mapIntent = new Intent(Intent.ActionView, gmmIntentUri);

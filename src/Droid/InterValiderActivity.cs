@@ -43,7 +43,7 @@ namespace SwatMobile.Droid
             iDureeM = FindViewById<EditText>(Resource.Id.iDureeM);
             iKm = FindViewById<EditText>(Resource.Id.iKm);
             // Any edit to hours, minutes or km saves the whole job. These handlers can fire before
-            // BindDatas has set TheInter and the adapter.
+            // BindDatas has set TheInter and the adapter; UpdateDatas then saves nothing.
             iDureeH.AfterTextChanged += async (s, e) => await UpdateDatas();
             iDureeM.AfterTextChanged += async (s, e) => await UpdateDatas();
             iKm.AfterTextChanged += async (s, e) => await UpdateDatas();
@@ -105,9 +105,9 @@ namespace SwatMobile.Droid
 
             // Zero km is shown as an empty field rather than "0".
             iKm.Text = TheInter.Km > 0 ? TheInter.Km.ToString() : "";
-            // Only Hours is shown, so whole days are dropped: 26h05 elapsed shows as 2 and 05. The
-            // minutes are always two digits.
-            iDureeH.Text = duration.Hours.ToString();
+            // Whole days count in the hours: 26h05 elapsed shows as 26 and 05. The minutes are
+            // always two digits.
+            iDureeH.Text = ((int)duration.TotalHours).ToString();
             iDureeM.Text = duration.Minutes.ToString("00");
 
         }
@@ -117,6 +117,7 @@ namespace SwatMobile.Droid
         /// </summary>
         async System.Threading.Tasks.Task UpdateDatas()
         {
+            if (TheInter == null) return;
             int heures = 0;
             int minutes = 0;
             int km = 0;

@@ -24,6 +24,11 @@ namespace SwatMobile.Droid
 
         public event Action ContactSelected;
 
+        // Android recreates a restored fragment through this constructor; it then lists no contacts.
+        public ModalSelectContact()
+        {
+        }
+
         public ModalSelectContact(string customerId)
         {
             _customerId = customerId;

@@ -109,7 +109,8 @@ namespace SwatMobile.Droid
             iEmail.AfterTextChanged += UpdateFormEvent;
             iTel.AfterTextChanged += UpdateFormEvent;
             
-            // Customer is assigned only here, so Validate relies on this await having finished.
+            // Customer is assigned only here, so BtValider_Click does nothing until this await has
+            // finished.
             Customer = await Repos.DatasRepo.CustomerAccountById(CustomerId);
             lblClient.Text = Customer.Name + " - " + Customer.Ville + " [" + Customer.Commercial + "]";
 
@@ -142,6 +143,7 @@ namespace SwatMobile.Droid
 
         private async void BtValider_Click(object sender, EventArgs e)
         {
+            if (Customer == null) return;
             int dialogId = await Repos.DatasRepo.InterAddNew(new Inter
             {
                 Address = iAdresse.Text.Trim(),

@@ -4,6 +4,7 @@
 // Xamarin.Essentials' Connectivity.
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using Android.Host;
 
@@ -60,6 +61,11 @@ namespace Android.Net
         readonly string text;
         Uri(string text) { this.text = text; }
         public static Uri Parse(string uriString) => new Uri(uriString);
+
+        /// <summary>Percent-encodes the UTF-8 bytes of s, but for letters, digits, _-!.~'()* and the
+        /// characters in allow.</summary>
+        public static string Encode(string s, string allow) => string.Concat(System.Text.Encoding.UTF8.GetBytes(s).Select(b =>
+            b < 128 && (char.IsAsciiLetterOrDigit((char)b) || ("_-!.~'()*" + allow).Contains((char)b)) ? ((char)b).ToString() : "%" + b.ToString("X2")));
         public override string ToString() => text;
     }
 }

@@ -61,6 +61,10 @@ public class RulesTests : AppTest
         inter.Tasks[1].AdditionalDuration = 15;
         Assert.False(inter.TodoTasksIsTasks());
 
+        inter.TodoTasks = "Purger\r\n\r\nRégler\r\n";
+        inter.TodoTasksToTasks();
+        Assert.True(inter.TodoTasksIsTasks());
+
         inter.TodoTasks = null;
         inter.TodoTasksToTasks();
         Assert.Empty(inter.Tasks);
@@ -152,13 +156,15 @@ public class RulesTests : AppTest
     public async Task CleanOldIntersKeepsVisitsNewerThanFifteenDaysOrTheLastSync()
     {
         DatasRepo.InitDb();
-        await DatasRepo.InterAddNew(new Inter { StartTime = DateTime.Now.AddDays(-20), Subject = "ancienne" });
-        await DatasRepo.InterAddNew(new Inter { StartTime = DateTime.Now.AddDays(-10), Subject = "récente" });
-        await DatasRepo.InterAddNew(new Inter { StartTime = DateTime.Now.AddDays(-16), Subject = "après la synchro" });
+        var synced = DateTime.Now.AddDays(-18).Ticks;
+        await DatasRepo.InterAddNew(new Inter { StartTime = DateTime.Now.AddDays(-20), Subject = "ancienne", Timestamp = synced }, false);
+        await DatasRepo.InterAddNew(new Inter { StartTime = DateTime.Now.AddDays(-10), Subject = "récente", Timestamp = synced }, false);
+        await DatasRepo.InterAddNew(new Inter { StartTime = DateTime.Now.AddDays(-16), Subject = "après la synchro", Timestamp = synced }, false);
+        await DatasRepo.InterAddNew(new Inter { StartTime = DateTime.Now.AddDays(-20), Subject = "modifiée depuis" });
         WriteSession(DateTime.Now.AddDays(-17).Ticks);
 
         await SyncSession.cleanOldInters();
-        Assert.Equal(new[] { "après la synchro", "récente" }, (await DatasRepo.InterGetAll()).Select(i => i.Subject));
+        Assert.Equal(new[] { "modifiée depuis", "après la synchro", "récente" }, (await DatasRepo.InterGetAll()).Select(i => i.Subject));
 
         WriteSession(null);
         await SyncSession.cleanOldInters();

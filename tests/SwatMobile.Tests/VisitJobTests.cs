@@ -1,5 +1,6 @@
 using Android.Graphics;
 using Android.Host;
+using Android.OS;
 using Android.Views;
 using Android.Widget;
 using SwatMobile.Droid;
@@ -36,6 +37,7 @@ public class VisitJobTests : AppTest
     public async Task TheDetailSavesWhatIsTypedAndDeletesTheVisit()
     {
         await OpenTodaysVisit();
+        Assert.Equal("Zone artisanale des Calanques\n13009 Marseille", Text("txtInterAddress"));
         for (int n = 0; n < 3; n++)
             DeviceHost.Type($"TaskItemDesc#{n}", "");
         Assert.False(View<Button>("btValider").Enabled);
@@ -88,9 +90,13 @@ public class VisitJobTests : AppTest
         Assert.Equal((2, "Câble réseau RJ45 3 m"), (saved.Materiel[0].Qte, saved.Materiel[0].Label));
         Assert.Equal(0, saved.Materiel[1].Qte);
 
-        // Reopened, the screen shows what was typed and keeps it stored.
+        // Reopened, with an hour typed while the visit loads, the screen shows what was stored.
         DeviceHost.Back();
-        DeviceHost.Tap("btValider");
+        DeviceHost.Run(() =>
+        {
+            View<Button>("btValider").PerformClick();
+            new Handler(Looper.MainLooper).Post(() => View<EditText>("iDureeH").Text = "3");
+        });
         Assert.Equal(("1", "45", "32"), (Text("iDureeH"), Text("iDureeM"), Text("iKm")));
         Assert.Equal(("2", "Câble réseau RJ45 3 m"), (Text("MaterielItemQte#0"), Text("MaterielItemLabel#0")));
         saved = await Visit(Users.Today);

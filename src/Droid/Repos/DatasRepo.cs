@@ -44,7 +44,7 @@ namespace SwatMobile.Droid.Repos
             InitDb();
         }
 
-        public static async Task InterDeleteOlderThan(DateTime maxdate)
+        public static async Task InterDeleteOlderThan(DateTime maxdate, long keepChangedSince)
         {
             await Task.Run(() =>
             {
@@ -52,9 +52,10 @@ namespace SwatMobile.Droid.Repos
                 {
                     using (var connection = new SQLiteConnection(DbFilePath))
                     {
-                        // Hard delete by StartTime. Unlike InterDelete it leaves no soft-delete
-                        // marker and raises no IntersUpdated event.
-                        connection.Table<Inter>().Delete(i => i.StartTime < maxdate);
+                        // Hard delete by StartTime, except records changed since keepChangedSince
+                        // (not uploaded yet). Unlike InterDelete it leaves no soft-delete marker and
+                        // raises no IntersUpdated event.
+                        connection.Table<Inter>().Delete(i => i.StartTime < maxdate && i.Timestamp < keepChangedSince);
                     }
                 }
             });

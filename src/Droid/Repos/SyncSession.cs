@@ -120,9 +120,9 @@ namespace SwatMobile.Droid.Repos
 			string session_file = GetSessionSavePath();
 			if (File.Exists(session_file)) {
 				_session = JsonConvert.DeserializeObject<SyncSessionDatas>(File.ReadAllText(session_file));
-				// The file is kept loaded even when it lacks a URL or key. The caller gets false
-				// and the state stays unchanged.
-				if (Session.ServiceUrl == null || Session.Key == null) return false;
+				// A file that lacks a URL or key is not kept loaded. The caller gets false and the
+				// state stays unchanged.
+				if (Session.ServiceUrl == null || Session.Key == null) { _session = null; return false; }
 
 				SetSyncState(SyncSessionState.NoSync);
 				return true;
@@ -193,7 +193,8 @@ namespace SwatMobile.Droid.Repos
 			// MaxValue makes the 15-day cutoff win.
 			minAgeToKeep = (minAgeToKeep < lastSyncTime ? minAgeToKeep : lastSyncTime);
 
-			await DatasRepo.InterDeleteOlderThan(minAgeToKeep);
+			// Visits changed since the last sync are dirty and kept until they are uploaded.
+			await DatasRepo.InterDeleteOlderThan(minAgeToKeep, Session.SyncTimestamp ?? long.MaxValue);
 		}
 
 		/// <summary>
@@ -235,7 +236,7 @@ namespace SwatMobile.Droid.Repos
 			int currentItem = 1;
 
 			
-			SQLiteConnection db = new SQLiteConnection (
+			using SQLiteConnection db = new SQLiteConnection (
 				DatasRepo.DbFilePath, 
 				true
 				);
@@ -385,8 +386,8 @@ namespace SwatMobile.Droid.Repos
 			}
 
 			// The connection is closed before the session is saved, and only after every table has
-			// been written. If anything throws earlier, SyncTimestamp stays unchanged and the next
-			// sync resends from the same point.
+			// been written. If anything throws earlier, the connection is disposed on the way out,
+			// SyncTimestamp stays unchanged and the next sync resends from the same point.
 			db.Close();
 
 			// Mise a jour de la session
