@@ -16,7 +16,7 @@ namespace SwatMobile.Droid
         public int ItemHeight { get; private set; }
 
         IEnumerable<Inter> _inters;
-        private int _selectedId = -1;
+        private int _selectedPosition = -1;
         Activity _context;
 
         public InterItemAdapter(Activity context, IEnumerable<Inter> inters)
@@ -35,7 +35,7 @@ namespace SwatMobile.Droid
         {
             // The selection is tracked by adapter position, not by Id, so it points to another
             // call if the list is reordered.
-            _selectedId = position;
+            _selectedPosition = position;
             // Rebinds every row so the previous highlight is cleared along with the new one being
             // drawn.
             NotifyDataSetChanged();
@@ -98,7 +98,7 @@ namespace SwatMobile.Droid
             }
             // The selection background is applied after the time-situation styling and overrides
             // the container's white.
-            if (_selectedId == position)
+            if (_selectedPosition == position)
                 holder.ItemView.SetBackgroundColor(Color.WhiteSmoke);
             else
                 holder.ItemView.SetBackgroundColor(Color.White);
@@ -134,7 +134,7 @@ namespace SwatMobile.Droid
 
         public void ResetSelection()
         {
-            _selectedId = -1;
+            _selectedPosition = -1;
             NotifyDataSetChanged();
         }
     }

@@ -186,15 +186,9 @@ namespace SwatMobile.Droid
             Finish();
         }
 
-        /// <summary>
-        /// The name mentions 128 and cropping, but the bitmap is returned exactly as the pad's
-        /// GetImage produces it.
-        /// </summary>
-        Bitmap GetSignatureBitmap128Cropped()
+        Bitmap GetSignatureBitmap()
         {
-            Bitmap signatureBitmap = signClient.GetImage(true, true);
-
-            return signatureBitmap;
+            return signClient.GetImage(true, true);
         }
 
         /// <summary>
@@ -209,7 +203,7 @@ namespace SwatMobile.Droid
             // what locks the screen in BindDatas.
             TheInter._SignatureEncoded = chkNoSignature.Checked
                 ? BitmapFactory.DecodeResource(Resources, Resource.Drawable.nosignature).ToBase64String()
-                : GetSignatureBitmap128Cropped().ToBase64String();
+                : GetSignatureBitmap().ToBase64String();
             await DatasRepo.InterSave(TheInter, true);
 
             var nextIntent = new Intent(this, typeof(InterFinActivity));

@@ -48,12 +48,12 @@ namespace SwatMobile.Droid
 
             ListView lst = view.FindViewById<ListView>(Resource.Id.lstEditContacts);
 
-            var adaptK = new ArrayAdapter<string>(view.Context,
+            var adapter = new ArrayAdapter<string>(view.Context,
                 Android.Resource.Layout.SimpleListItem1,
                 _contacts.Select(c => c.Prenom + " " + c.Nom + " - " + c.Email).ToArray()
             );
 
-            lst.Adapter = adaptK;
+            lst.Adapter = adapter;
 
             // e.Position lines up with _contacts because the adapter is built from that same array
             // in the same order.

@@ -82,7 +82,7 @@ namespace SwatMobile.Droid
             lstContacts.ItemSelected += LstContacts_ItemSelected;
 
             btSuivant = FindViewById<Button>(Resource.Id.btSuivant);
-            btSuivant.Click += BtValider_Click;
+            btSuivant.Click += BtSuivant_Click;
             btRetour = FindViewById<Button>(Resource.Id.btRetour);
             btRetour.Click += BtRetour_Click;
 
@@ -92,7 +92,7 @@ namespace SwatMobile.Droid
             iHeure.TimeChanged += IDateHeure_DateChanged;
             iHeure.SetIs24HourView(Java.Lang.Boolean.True);
             iDateHeure = FindViewById<TextView>(Resource.Id.iDateHeure);
-            // Called once directly so that iDateHeure.Tag holds ticks before BtValider_Click can
+            // Called once directly so that iDateHeure.Tag holds ticks before BtSuivant_Click can
             // read it.
             IDateHeure_DateChanged(this, null);
             
@@ -100,7 +100,7 @@ namespace SwatMobile.Droid
             iObjet = FindViewById<EditText>(Resource.Id.iObjet);
             
             EventHandler<Android.Text.AfterTextChangedEventArgs> UpdateFormEvent = (sender, e) => {
-                UpdateBtTerminer();
+                UpdateBtSuivant();
             };
 
             iObjet.AfterTextChanged += UpdateFormEvent;
@@ -109,7 +109,7 @@ namespace SwatMobile.Droid
             iEmail.AfterTextChanged += UpdateFormEvent;
             iTel.AfterTextChanged += UpdateFormEvent;
             
-            // Customer is assigned only here, so BtValider_Click does nothing until this await has
+            // Customer is assigned only here, so BtSuivant_Click does nothing until this await has
             // finished.
             Customer = await Repos.DatasRepo.CustomerAccountById(CustomerId);
             lblClient.Text = Customer.Name + " - " + Customer.Ville + " [" + Customer.Commercial + "]";
@@ -119,7 +119,7 @@ namespace SwatMobile.Droid
 
         
 
-        private void UpdateBtTerminer()
+        private void UpdateBtSuivant()
         {
             btSuivant.Enabled =
                 !string.IsNullOrWhiteSpace(iNom.Text) && !string.IsNullOrWhiteSpace(iPrenom.Text) && !string.IsNullOrWhiteSpace(iObjet.Text);
@@ -141,10 +141,10 @@ namespace SwatMobile.Droid
             this.Finish();
         }
 
-        private async void BtValider_Click(object sender, EventArgs e)
+        private async void BtSuivant_Click(object sender, EventArgs e)
         {
             if (Customer == null) return;
-            int dialogId = await Repos.DatasRepo.InterAddNew(new Inter
+            int interId = await Repos.DatasRepo.InterAddNew(new Inter
             {
                 Address = iAdresse.Text.Trim(),
                 StartTime = new DateTime((long)iDateHeure.Tag),
@@ -162,7 +162,7 @@ namespace SwatMobile.Droid
             StartActivity(new Intent(this, typeof(MainActivity)).SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask));
             OverridePendingTransition(Resource.Animation.abc_slide_out_top, Resource.Animation.abc_slide_in_bottom);
 
-            StartActivity(new Intent(this, typeof(InterDetailActivity)).PutExtra("id", dialogId));
+            StartActivity(new Intent(this, typeof(InterDetailActivity)).PutExtra("id", interId));
             OverridePendingTransition(Resource.Animation.abc_slide_in_top, Resource.Animation.abc_slide_out_bottom);
 
             

@@ -52,11 +52,11 @@ namespace SwatMobile.Droid
             View v = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.r_association_task, parent, false);
             var vh = new TaskItemViewHolder(v);
             // Every holder forwards its edits into this one adapter-level event.
-            vh.TextChanged += Vh_KeyUp;
+            vh.TextChanged += Vh_TextChanged;
             return vh;
         }
 
-        private void Vh_KeyUp()
+        private void Vh_TextChanged()
         {
             TextChanged?.Invoke();
         }
