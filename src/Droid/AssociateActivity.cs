@@ -103,7 +103,7 @@ namespace SwatMobile.Droid
 
             // This is a static event, so it is unsubscribed once pairing succeeds or the activity
             // is destroyed; a handler left attached would keep this activity reachable.
-            SyncSession.SyncProgress += SyncSession_SyncProgress; ;
+            SyncSession.SyncProgress += SyncSession_SyncProgress;
 
             btAssocier.Click += BtAssocier_Click;
         }
@@ -137,7 +137,7 @@ namespace SwatMobile.Droid
             // The email is stored before registration is attempted, so a mistyped address is also
             // shown again on the next launch.
             LastUsername = iUsername.Text.Trim();
-            iUsername.Enabled = iUsername.Enabled = iPassword.Enabled = lstServeur.Enabled = btAssocier.Enabled = false;
+            iUsername.Enabled = iPassword.Enabled = lstServeur.Enabled = btAssocier.Enabled = false;
 
             pgBar.Indeterminate = true;
             try
@@ -172,7 +172,7 @@ namespace SwatMobile.Droid
                     .SetMessage(ex.Message)
                     .SetNeutralButton("Ok", (senderAlert, args) => (senderAlert as AlertDialog).Dismiss()).Create().Show();
 
-                iUsername.Enabled = iUsername.Enabled = iPassword.Enabled = lstServeur.Enabled = btAssocier.Enabled = true;
+                iUsername.Enabled = iPassword.Enabled = lstServeur.Enabled = btAssocier.Enabled = true;
                 pgBar.Indeterminate = false;
                 return;
             }

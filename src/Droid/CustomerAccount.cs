@@ -30,7 +30,7 @@ namespace SwatMobile.Droid
         }
         public override string ToString()
         {
-            return Name + " (" + Ville + ") [" + Commercial + "]"; ;
+            return Name + " (" + Ville + ") [" + Commercial + "]";
         }
     }
 }

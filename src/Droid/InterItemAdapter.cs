@@ -54,7 +54,7 @@ namespace SwatMobile.Droid
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            Inter _inter = _inters.ElementAt(position); ;
+            Inter _inter = _inters.ElementAt(position);
             InterItemViewHolder view_holder = holder as InterItemViewHolder;
 
             view_holder.iSubject.Text = _inter.Subject;

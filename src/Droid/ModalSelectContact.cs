@@ -40,8 +40,7 @@ namespace SwatMobile.Droid
             // UI thread until the contacts have loaded.
             CustomerContact[] _contacts = AsyncContext.Run(async () =>
             {
-                var r =  await DatasRepo.CustomerContactByAccount(_customerId);
-                return r;
+                return await DatasRepo.CustomerContactByAccount(_customerId);
             });
 
             View view = inflater.Inflate(Resource.Layout.activity_modal_list, container, false);

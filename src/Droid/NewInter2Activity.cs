@@ -54,7 +54,7 @@ namespace SwatMobile.Droid
             this.SetContentView(Resource.Layout.activity_newinter2);
 
             var toolbar = this.FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
-            toolbar.Title = this.GetString(Resource.String.title_newinter2); ;
+            toolbar.Title = this.GetString(Resource.String.title_newinter2);
             this.SetSupportActionBar(toolbar);
 
             this.SupportActionBar.SetDisplayHomeAsUpEnabled(true);

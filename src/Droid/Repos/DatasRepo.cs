@@ -63,7 +63,7 @@ namespace SwatMobile.Droid.Repos
 
         public static async Task<CustomerAccount[]> CustomerAccountSearch(string keyword)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 // The keyword is lowercased once and compared with lowercased columns, giving a
                 // case-insensitive substring match on Name and the aliases and an exact match on
@@ -77,12 +77,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<CustomerAccount> CustomerAccountById(string Id)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -92,12 +91,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<CustomerContact> CustomerContactById(Guid Id)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -107,12 +105,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<CustomerContact[]> CustomerContactByAccount(string customerId)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -122,7 +119,6 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task CustomerAccountAddNew(CustomerAccount act)
@@ -183,7 +179,7 @@ namespace SwatMobile.Droid.Repos
 
         public static async Task<Inter> InterById(int id)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -193,12 +189,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<Inter> InterByUID(Guid uid)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -210,12 +205,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<Inter[]> InterGetAll()
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -226,12 +220,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<Inter[]> InterGetDirty(long? ts)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -244,12 +237,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
         
         public static async Task<int> InterAddNew(Inter i, bool updateTs=true)
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -273,7 +265,6 @@ namespace SwatMobile.Droid.Repos
                 // Id is read after Insert, which fills it in when the key is auto-incremented.
                 return i.Id;
             });
-            return result;
         }
 
         public static async Task InterDelete(Inter i)
@@ -331,7 +322,7 @@ namespace SwatMobile.Droid.Repos
 
         public static async Task<int> InterCount()
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -342,12 +333,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<int> CustomerCount()
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -357,12 +347,11 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         public static async Task<int> ContactCount()
         {
-            var result = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 lock (_dbLocker)
                 {
@@ -372,7 +361,6 @@ namespace SwatMobile.Droid.Repos
                     }
                 }
             });
-            return result;
         }
 
         /// <summary>
